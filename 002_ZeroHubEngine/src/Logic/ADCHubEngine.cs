@@ -162,7 +162,7 @@ namespace ZeroHub.Engine.Logic
         private bool _verifySUPMessage(UserEntity user, ProtocolMessage message)
         {
             // handle stage 2; send Hub supprts to client
-            if (user.State == ProtocolState.Unknown || user.State == ProtocolState.Normal)
+            if (user.State == ProtocolState.Protocol || user.State == ProtocolState.Normal)
             {
                 foreach (var kvp in message.Fields)
                 {
@@ -454,7 +454,7 @@ namespace ZeroHub.Engine.Logic
                 {
                     Clients.EnterUpgradeableReadLock();
 
-                    var existedUsers = Clients.Values.Where(x => x.State != ProtocolState.Unknown && x != user);
+                    var existedUsers = Clients.Values.Where(x => x.State != ProtocolState.Protocol && x != user);
                     if (user.State == ProtocolState.Identify)
                     {
                         if (existedUsers.Any(x => x["ID"] == message["ID"]))

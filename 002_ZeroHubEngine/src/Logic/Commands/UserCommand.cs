@@ -1,4 +1,3 @@
-using ZeroHub.Engine.Logic.Controllers;
 using ZeroHub.Engine.Logic.Entities;
 using ZeroHub.Engine.Logic.Protocol.Exceptions;
 using ZeroHub.Engine.Logic.Protocol.Messages;

@@ -154,8 +154,8 @@ namespace ZeroHub.Engine.Logic.Entities
                             if(item.Key.ToString() == "pd")
                                 continue;
 
-                            // Field names are added in the lowercased form that the enumeration
-                            // yields.
+                            // AddField writes the lowercased name that the enumeration yields in
+                            // upper case, as ADC has it.
                             _cachedInformationMessage.AddField(item.Key.ToString(), item.Value.ToString());
                         }
                     }

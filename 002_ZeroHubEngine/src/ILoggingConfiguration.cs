@@ -1,0 +1,6 @@
+namespace ZeroHub.Engine
+{
+    public interface ILoggingConfiguration
+    {
+    }
+}
