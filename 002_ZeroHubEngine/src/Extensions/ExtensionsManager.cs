@@ -5,12 +5,13 @@ using System.Linq;
 using System.Reflection;
 using NLog;
 using Ninject;
+using ZeroHub.Engine.Logic;
 
 namespace ZeroHub.Engine.Extensions
 {
     /// <summary>
     /// Loads configured assemblies, creates every exported class that implements IExtension, and
-    /// collects the protocol extensions they expose.
+    /// collects the protocol extensions they expose, registering each with the hub.
     /// </summary>
     public class ExtensionsManager
     {
@@ -34,14 +35,16 @@ namespace ZeroHub.Engine.Extensions
         #endregion
 
         private readonly IEngineConfiguration _engineConfiguration;
+        private readonly IHubEngine _hubEngine;
         private readonly Logger _logger;
         private readonly IList<ExtensionContainer> _scannedAssemblies;
         private readonly IList<IProtocolExtension> _extensions;
 
         [Inject]
-        public ExtensionsManager(IEngineConfiguration engineConfiguration, [Named("Extensions")]Logger logger)
+        public ExtensionsManager(IEngineConfiguration engineConfiguration, IHubEngine hubEngine, [Named("Extensions")]Logger logger)
         {
             _engineConfiguration = engineConfiguration;
+            _hubEngine = hubEngine;
             _logger = logger;
             _scannedAssemblies = new List<ExtensionContainer>();
             _extensions = new List<IProtocolExtension>();
@@ -109,6 +112,7 @@ namespace ZeroHub.Engine.Extensions
             {
                 foreach (IProtocolExtension protocolExtension in scannedAssembly.Instance.ProtocolExtensions)
                 {
+                    protocolExtension.RegisterExtension(_hubEngine);
                     _extensions.Add(protocolExtension);
                 }
             }

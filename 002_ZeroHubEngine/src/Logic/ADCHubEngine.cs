@@ -142,7 +142,7 @@ namespace ZeroHub.Engine.Logic
                             break;
                         }
                     }
-                    catch (ProtocolMessageProcessException ex)
+                    catch (Exception ex)
                     {
                         _protocolLogger.ErrorException("Problem while processing message", ex);
                     }
@@ -198,6 +198,11 @@ namespace ZeroHub.Engine.Logic
             _tokenToEntity.Add(eventArgs.UserToken, userEntity);
             Clients.ExitWriteLock();
             _logger.Info("Handled new ({0}) connection. Total connections {1}", userEntity, Clients.Count);
+
+            if (OnConnected != null)
+            {
+                OnConnected(new ClientEndPoint(userEntity.Sid, eventArgs.UserToken.RemoteEndPoint));
+            }
         }
 
         public void OnClientDisconnected(object sender, AsyncSocketEventArgs eventArgs)
@@ -209,6 +214,11 @@ namespace ZeroHub.Engine.Logic
                 _logger.Info("Processed user {0} disconnection.", user);
                 DisconnectUser(user, null);
                 _tokenToEntity.Remove(eventArgs.UserToken);
+
+                if (OnDisconnected != null)
+                {
+                    OnDisconnected(new ClientEndPoint(user.Sid, eventArgs.UserToken.RemoteEndPoint));
+                }
             }
             finally
             {
@@ -338,6 +348,11 @@ namespace ZeroHub.Engine.Logic
                     user.SendMessage(Hub.Information);
 
                     user.State = ProtocolState.Identify;
+                }
+
+                if (OnSUPMessageProcessed != null)
+                {
+                    OnSUPMessageProcessed(this, new ProtocolMessageEventArgs(user, message));
                 }
                 return true;
             }
@@ -519,7 +534,11 @@ namespace ZeroHub.Engine.Logic
             {
                 throw new NotImplementedException();
             }
-            
+
+            if (OnINFMessageProcessed != null)
+            {
+                OnINFMessageProcessed(this, new ProtocolMessageEventArgs(user, message));
+            }
             return true;
 
         }
@@ -553,6 +572,17 @@ namespace ZeroHub.Engine.Logic
                 throw new FloodByMSGException(this, user, message);
             }
 
+            if (OnMSGMessageRecieved != null)
+            {
+                var eventArgs = new ProtocolMessageEventArgs(user, message);
+                OnMSGMessageRecieved(this, eventArgs);
+
+                if (eventArgs.IsMessageProccessed)
+                {
+                    return true;
+                }
+            }
+
             if (_verifyMSGMessage(user, message))
             {
                 if (message.Type == ProtocolMessageType.Broadcast)
@@ -582,6 +612,7 @@ namespace ZeroHub.Engine.Logic
                     AbstractEntity targetUser;
                     if (!Clients.TryGetValue(message.TargetSid, out targetUser))
                     {
+                        Clients.ExitReadLock();
                         throw new NotImplementedException("Обработка отсутвия пользователя назначения не реализована");
                     }
                     user.SendMessage(message);

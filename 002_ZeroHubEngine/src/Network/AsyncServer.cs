@@ -204,7 +204,7 @@ namespace ZeroHub.Engine.Network
 
                     result = new Byte[byteTransferred + additionalAvailable];
 
-                    Int32 readed = socketAsyncEventArgs.AcceptSocket.Receive(result, byteTransferred, additionalAvailable, SocketFlags.Partial);
+                    Int32 readed = socketAsyncEventArgs.AcceptSocket.Receive(result, byteTransferred, additionalAvailable, SocketFlags.None);
 
                     _logger.Info("{0} => read additionaly {1} bytes", socketAsyncEventArgs.AcceptSocket.RemoteEndPoint, readed);
                 }
