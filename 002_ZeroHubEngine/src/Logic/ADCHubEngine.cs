@@ -547,6 +547,12 @@ namespace ZeroHub.Engine.Logic
         private bool AuthorizeUser(ProtocolMessage message, UserEntity user, Persistant.Entities.User creditnials)
         {
             user.Persistant = creditnials;
+            // The user holds the INF until the password is checked (ProcessPASMessage).
+            message.RemoveField("PD");
+            foreach (var kvp in message.Fields)
+            {
+                user[kvp.Key] = kvp.Value;
+            }
 
             var getPasMsg = new ProtocolMessage(ProtocolMessageType.Info, "GPA");
 
@@ -734,12 +740,32 @@ namespace ZeroHub.Engine.Logic
 
                 if (!preparedHash.SequenceEqual(responseHash))
                 {
-                    throw new NotImplementedException();
+                    DisconnectUser(user,
+                        new STAProtocolMessage(Severity.Error, ErrorCode.BadPassword, "Invalid password"));
+                    return false;
                 }
-
-                throw new NotImplementedException("Совмещение инфы из бд, информирование всех остальных");
-                
             }
+
+            // The INF that AuthorizeUser put on the user enters the hub, marked registered.
+            user.Flags = EntityType.Registered;
+            try
+            {
+                Clients.EnterReadLock();
+                foreach (AbstractEntity client in Clients.Values.Where(x => x.State != ProtocolState.Protocol && x != user))
+                {
+                    client.SendMessage(user.Information);
+                    user.SendMessage(client.Information);
+                }
+            }
+            finally
+            {
+                Clients.ExitReadLock();
+            }
+
+            user.State = ProtocolState.Normal;
+            user.SendMessage(user.Information);
+            OnUserJoinedHub(user);
+            return true;
         }
 
         public HubEntitiy Hub
