@@ -119,7 +119,7 @@ namespace ZeroHub.Tests
         }
 
         [Fact]
-        public void WrongPidIsRefusedAndTheHubGoesOn()
+        public void RefusedPidAndAbsentTargetLeaveTheHubServing()
         {
             using (var frank = Join("frank"))
             using (var mallory = _hub.Identify("mallory", wrongPid: true))
@@ -127,9 +127,16 @@ namespace ZeroHub.Tests
                 Assert.StartsWith("ISTA 227 ", mallory.Expect("ISTA"));
                 Assert.True(mallory.IsDropped());
 
+                frank.Send(string.Format("EMSG {0} AAZZ lost PM{0}", frank.Sid));
                 var chat = "BMSG " + frank.Sid + " still\\shere";
                 frank.Send(chat);
                 Assert.Equal(chat, frank.Next());
+
+                // A joining user needs the entities' write lock.
+                using (var oscar = Join("oscar"))
+                {
+                    Assert.Contains(" NIoscar", frank.Expect("BINF " + oscar.Sid));
+                }
             }
         }
     }
