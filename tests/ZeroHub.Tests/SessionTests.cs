@@ -43,10 +43,13 @@ namespace ZeroHub.Tests
                 Assert.Equal(pm, bob.Next());
                 Assert.Equal(pm, alice.Next());
 
+                // The line after a search in the same chunk is handled too.
                 var search = "BSCH " + alice.Sid + " ANfoo TOt1";
-                alice.Send(search);
+                alice.Send(search + "\n" + chat);
                 Assert.Equal(search, bob.Next());
+                Assert.Equal(chat, bob.Next());
                 Assert.Equal(search, alice.Next());
+                Assert.Equal(chat, alice.Next());
 
                 var result = string.Format("DRES {0} {1} FNfoo SI1 SL1 TOt1", bob.Sid, alice.Sid);
                 bob.Send(result);
@@ -68,6 +71,16 @@ namespace ZeroHub.Tests
 
                 bob.Dispose();
                 alice.Expect("IQUI " + bob.Sid);
+            }
+        }
+
+        [Fact]
+        public void UserStillIdentifyingDoesNotKeepOthersOut()
+        {
+            using (var waiting = _hub.Connect())
+            {
+                waiting.Expect("IINF ");
+                Join("peggy").Dispose();
             }
         }
 

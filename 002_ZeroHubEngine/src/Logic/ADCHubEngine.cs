@@ -476,7 +476,7 @@ namespace ZeroHub.Engine.Logic
                         {
                             throw new NotImplementedException("Duplicated CID");
                         }
-                        if (existedUsers.Any(x => x["NI"].Equals(message["NI"], StringComparison.InvariantCultureIgnoreCase)))
+                        if (existedUsers.Any(x => message["NI"].Equals(x["NI"], StringComparison.InvariantCultureIgnoreCase)))
                         {
                             throw new NotImplementedException("Duplicate NI while indentify");
                         }
@@ -657,6 +657,7 @@ namespace ZeroHub.Engine.Logic
                 {
                     Clients.ExitReadLock();
                 }
+                return true;
             }
             return false;
         }
