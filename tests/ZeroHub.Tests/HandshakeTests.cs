@@ -27,14 +27,23 @@ namespace ZeroHub.Tests
             }
         }
 
+        /// <summary>
+        /// Each refused client gives its slot back, so more of them than MaxClients still leave
+        /// room for the next one.
+        /// </summary>
         [Fact]
         public void SupWithoutTigerIsRefusedAndTheHubGoesOn()
         {
             using (var first = _hub.Connect())
-            using (var refused = _hub.Connect("HSUP ADBASE"))
             {
-                Assert.StartsWith("ISTA 240 ", refused.Expect("ISTA"));
-                Assert.True(refused.IsDropped());
+                for (int i = 0; i <= _hub.MaxClients; i++)
+                {
+                    using (var refused = _hub.Connect("HSUP ADBASE"))
+                    {
+                        Assert.StartsWith("ISTA 240 ", refused.Expect("ISTA"));
+                        Assert.True(refused.IsDropped());
+                    }
+                }
 
                 first.Expect("ISID ");
                 using (var next = _hub.Connect())

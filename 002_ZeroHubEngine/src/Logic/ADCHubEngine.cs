@@ -212,7 +212,11 @@ namespace ZeroHub.Engine.Logic
                 Clients.EnterUpgradeableReadLock();
                 UserEntity user = _tokenToEntity[eventArgs.UserToken];
                 _logger.Info("Processed user {0} disconnection.", user);
-                DisconnectUser(user, null);
+                // A user whom the hub dropped itself has already left Clients.
+                if (Clients.ContainsKey(user.Sid))
+                {
+                    DisconnectUser(user, null);
+                }
                 _tokenToEntity.Remove(eventArgs.UserToken);
 
                 if (OnDisconnected != null)

@@ -223,8 +223,12 @@ namespace ZeroHub.Engine.Network
 
                 // Re-arms the receive on the same args. A synchronous completion is handled by
                 // recursing, so the stack grows with each read that completes synchronously.
-                if (socketAsyncEventArgs.AcceptSocket.Connected &&
-                    !socketAsyncEventArgs.AcceptSocket.ReceiveAsync(socketAsyncEventArgs))
+                // A socket that the hub closed while handling the data is torn down here.
+                if (!socketAsyncEventArgs.AcceptSocket.Connected)
+                {
+                    ProcessClose(socketAsyncEventArgs);
+                }
+                else if (!socketAsyncEventArgs.AcceptSocket.ReceiveAsync(socketAsyncEventArgs))
                 {
                     ProcessReceive(socketAsyncEventArgs);
                 }
@@ -249,7 +253,7 @@ namespace ZeroHub.Engine.Network
         /// </summary>
         private void ProcessClose(SocketAsyncEventArgs socketAsyncEventArgs)
         {
-            _logger.Info("{0} => disconnected", socketAsyncEventArgs.AcceptSocket.RemoteEndPoint);
+            _logger.Info("{0} => disconnected", socketAsyncEventArgs.UserToken);
 
             var token = (SocketUserToken)socketAsyncEventArgs.UserToken;
 
