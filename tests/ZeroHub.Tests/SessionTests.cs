@@ -127,7 +127,7 @@ namespace ZeroHub.Tests
             using (var erin = Join("erin", "HSUP ADBASE ADTIGR ADUCM0"))
             {
                 erin.Send("BINF " + erin.Sid + " DEhere");
-                Assert.Equal("ISTA 200 HELLO!!!!", erin.Next());
+                Assert.Equal("ISTA 000 HELLO!!!!", erin.Next());
             }
         }
 

@@ -32,7 +32,7 @@ namespace ZeroHub.Extensions.Protocol
             if (user.State == ProtocolState.Normal &&
                 (user.Supports.Contains("UCMD") || user.Supports.Contains("UCM0")))
             {
-                user.SendMessage(new STAProtocolMessage(Severity.Error, ErrorCode.Generic, "HELLO!!!!"));
+                user.SendMessage(new STAProtocolMessage(Severity.Success, ErrorCode.Generic, "HELLO!!!!"));
             }
         }
     }
