@@ -179,6 +179,7 @@ namespace ZeroHub.Engine.Network
 
         private void ProcessSend(SocketAsyncEventArgs socketAsyncEventArgs)
         {
+            socketAsyncEventArgs.Dispose();
         }
 
         /// <summary>
@@ -221,8 +222,8 @@ namespace ZeroHub.Engine.Network
 
                 InvokeOnDataRead(result, socketAsyncEventArgs.UserToken);
 
-                // Re-arms the receive on the same args. A synchronous completion is handled by
-                // recursing, so the stack grows with each read that completes synchronously.
+                // Re-arms the receive on the same args. A synchronous completion is handed to the
+                // thread pool, so the stack does not grow with reads that complete synchronously.
                 // A socket that the hub closed while handling the data is torn down here.
                 if (!socketAsyncEventArgs.AcceptSocket.Connected)
                 {
@@ -230,7 +231,7 @@ namespace ZeroHub.Engine.Network
                 }
                 else if (!socketAsyncEventArgs.AcceptSocket.ReceiveAsync(socketAsyncEventArgs))
                 {
-                    ProcessReceive(socketAsyncEventArgs);
+                    ThreadPool.QueueUserWorkItem(state => ProcessReceive(socketAsyncEventArgs));
                 }
             }
             else
@@ -271,7 +272,10 @@ namespace ZeroHub.Engine.Network
 
             InvokeOnClientDisconnected(token);
 
-            _asyncEventsArgsStack.Push(socketAsyncEventArgs);
+            lock (_asyncEventsArgsStack)
+            {
+                _asyncEventsArgsStack.Push(socketAsyncEventArgs);
+            }
             _maxConnectionsSemaphore.Release();
         }
 
@@ -289,11 +293,21 @@ namespace ZeroHub.Engine.Network
         /// </summary>
         private void ProcessAccept(SocketAsyncEventArgs socketAsyncEventArgs)
         {
+            // A failed accept takes no pooled args: its slot is given back and the next accept is
+            // posted.
+            if (socketAsyncEventArgs.SocketError != SocketError.Success)
+            {
+                _maxConnectionsSemaphore.Release();
+                _startAccept(socketAsyncEventArgs);
+                return;
+            }
+
             _logger.Info("{0} => connected", socketAsyncEventArgs.AcceptSocket.RemoteEndPoint);
 
             SocketAsyncEventArgs asyncEventArgs;
 
-            // The pop is locked because accept completions can run on different threads.
+            // The pop is locked, as the push in ProcessClose is, because accept and close
+            // completions can run on different threads.
             lock (_asyncEventsArgsStack)
             {
                 asyncEventArgs = _asyncEventsArgsStack.Pop();

@@ -32,10 +32,10 @@ namespace ZeroHub.Engine.Network
             lock (((ICollection)_freeBuffers).SyncRoot)
             {
                 if(_freeBuffers.Count > 0) return new ArraySegment<byte>(_buffer, _freeBuffers.Pop(), _bufferSize);
+                // Once the position reaches the limit, only freed buffers can be handed out.
+                if(_position >= (_bufferSize*_buffersCount)) throw  new OutOfMemoryException("Buffer is full");
+                return new ArraySegment<byte>(_buffer, Interlocked.Add(ref _position, _bufferSize), _bufferSize);
             }
-            // Once the position reaches the limit, only freed buffers can be handed out.
-            if(_position >= (_bufferSize*_buffersCount)) throw  new OutOfMemoryException("Buffer is full");
-            return new ArraySegment<byte>(_buffer, Interlocked.Add(ref _position, _bufferSize), _bufferSize);
         }
 
         /// <summary>

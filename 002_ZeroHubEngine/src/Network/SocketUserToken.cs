@@ -67,7 +67,6 @@ namespace ZeroHub.Engine.Network
             {
                 _socket.Shutdown(SocketShutdown.Both);
                 _socket.Disconnect(false);
-                _socket.Close();
             }
             catch (ObjectDisposedException)
             {
@@ -76,6 +75,10 @@ namespace ZeroHub.Engine.Network
             catch (SocketException)
             {
                 
+            }
+            finally
+            {
+                _socket.Close();
             }
         }
     }
