@@ -87,7 +87,7 @@ namespace ZeroHub.Engine.Extensions
 
                             foreach (Type type in types)
                             {
-                                if (type.IsClass && type.GetInterfaces().Contains(typeof(IExtension)))
+                                if (type.IsClass && !type.IsAbstract && type.GetInterfaces().Contains(typeof(IExtension)))
                                 {
                                     _scannedAssemblies.Add(new ExtensionContainer(assembly, type));
                                 }

@@ -217,7 +217,10 @@ namespace ZeroHub.Engine.Logic
                 {
                     DisconnectUser(user, null);
                 }
+                // Other clients' data handlers read the map under the read lock.
+                Clients.EnterWriteLock();
                 _tokenToEntity.Remove(eventArgs.UserToken);
+                Clients.ExitWriteLock();
 
                 if (OnDisconnected != null)
                 {
