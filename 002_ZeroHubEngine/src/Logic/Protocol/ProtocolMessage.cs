@@ -176,7 +176,7 @@ namespace ZeroHub.Engine.Logic.Protocol
             foreach (var token in tokens.Skip(sids + 1))
             {
                 if (IsFieldName(token))
-                    message._fields.Add(new KeyValuePair<string, string>(token.Substring(0, 2), token.Substring(2).Unescape()));
+                    message.AddField(token.Substring(0, 2), token.Substring(2).Unescape());
                 else
                     message.AddField(token.Unescape());
             }

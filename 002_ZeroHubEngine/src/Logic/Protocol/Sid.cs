@@ -5,8 +5,8 @@ namespace ZeroHub.Engine.Logic.Protocol
 {
     /// <summary>
     /// ADC session id: 20 bits written as four Base32 characters. Sid(0) is the hub (AAAA); new
-    /// Sid() hands out the next value that no entity holds yet. Two Sids of the same value are
-    /// equal.
+    /// Sid() hands out the next value of a counter that skips the hub's and the bot's. Two Sids of
+    /// the same value are equal.
     /// </summary>
     public struct Sid
     {
