@@ -10,7 +10,7 @@ namespace ZeroHub
             Console.Title = "ZeroHub";
 
             // The engine receives only this configuration object, so every listening, persistence
-            // and extension setting it uses comes from the Configuration class below.
+            // and extension setting it uses comes from the Configuration class.
             Engine.Engine engine = new Engine.Engine(Configuration.Default());
             engine.Start();
 

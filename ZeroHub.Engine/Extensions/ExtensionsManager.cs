@@ -83,9 +83,7 @@ namespace ZeroHub.Engine.Extensions
 
                             _logger.Info("Scanning ({0}) assembly for extension.", assembly.Location);
 
-                            Type[] types = assembly.GetExportedTypes();
-
-                            foreach (Type type in types)
+                            foreach (Type type in assembly.GetExportedTypes())
                             {
                                 if (type.IsClass && !type.IsAbstract && type.GetInterfaces().Contains(typeof(IExtension)))
                                 {

@@ -450,16 +450,16 @@ namespace ZeroHub.Engine.Logic
                         }
 
                         byte[] idBytes = Base32.Decode(id);
-                        byte[] cid = Base32.Decode(pid);
+                        byte[] pidBytes = Base32.Decode(pid);
 
-                        if (idBytes.Length != cid.Length)
+                        if (idBytes.Length != pidBytes.Length)
                         {
                             throw new NotImplementedException("WAAARHG!!!!");
                         }
 
                         hashAlg.Initialize();
 
-                        byte[] computedHash = hashAlg.ComputeHash(cid);
+                        byte[] computedHash = hashAlg.ComputeHash(pidBytes);
                         if (!idBytes.SequenceEqual(computedHash))
                         {
                             DisconnectUser(user,
@@ -734,10 +734,10 @@ namespace ZeroHub.Engine.Logic
                 throw new NotImplementedException();
             }
 
-            var userPassHash = Encoding.UTF8.GetBytes(user.Persistant.Password);
-            var preparedHash = new byte[24 + userPassHash.Length];
-            Buffer.BlockCopy(userPassHash, 0, preparedHash, 0, userPassHash.Length);
-            Buffer.BlockCopy(_usersPasswordSalts[user], 0, preparedHash, userPassHash.Length, _usersPasswordSalts[user].Length);
+            var userPassBytes = Encoding.UTF8.GetBytes(user.Persistant.Password);
+            var preparedHash = new byte[24 + userPassBytes.Length];
+            Buffer.BlockCopy(userPassBytes, 0, preparedHash, 0, userPassBytes.Length);
+            Buffer.BlockCopy(_usersPasswordSalts[user], 0, preparedHash, userPassBytes.Length, _usersPasswordSalts[user].Length);
 
             var responseHash = Base32.Decode(message.GetField(0));
 

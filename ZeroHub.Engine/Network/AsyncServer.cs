@@ -8,12 +8,12 @@ using ZeroHub.Engine.Network.Events;
 
 namespace ZeroHub.Engine.Network
 {
+    /// <summary>
+    /// Accepts TCP clients and raises connect, data and disconnect events for them. The number
+    /// of clients served at once is capped at MaxConnections.
+    /// </summary>
     public partial class AsyncServer : IAsyncServer
     {
-        /// <summary>
-        /// Accepts TCP clients and raises connect, data and disconnect events for them. The number
-        /// of clients served at once is capped at MaxConnections.
-        /// </summary>
         private readonly Logger _logger = LogManager.GetLogger("Network.Server");
         private readonly IList<SocketUserToken> _connections = new List<SocketUserToken>();
         private readonly Stack<SocketAsyncEventArgs> _asyncEventsArgsStack;
@@ -190,7 +190,7 @@ namespace ZeroHub.Engine.Network
         {
             Int32 byteTransferred = socketAsyncEventArgs.BytesTransferred;
 
-            _logger.Info("{0} => readed {1} bytes", socketAsyncEventArgs.UserToken as SocketUserToken, byteTransferred);
+            _logger.Info("{0} => readed {1} bytes", socketAsyncEventArgs.UserToken, byteTransferred);
 
             if (socketAsyncEventArgs.SocketError == SocketError.Success && byteTransferred > 0)
             {

@@ -144,7 +144,7 @@ namespace ZeroHub.Engine.Logic.Entities
                 {
                     if (_cachedInformationMessage == null)
                     {
-                        _cachedInformationMessage = new ProtocolMessage(ProtocolMessageType.Broadcast, "INF", (string)Sid);
+                        _cachedInformationMessage = new ProtocolMessage(ProtocolMessageType.Broadcast, "INF", Sid);
 
                         foreach (DictionaryEntry item in this.InformationFields)
                         {

@@ -46,8 +46,7 @@ namespace ZeroHub.Engine.Logic.Entities
 		public override void SendMessage(ProtocolMessage message)
 		{
 			// Sent as UTF-8 bytes of the message's string form.
-			var result = message.ToString();
-			_token.SendData(Encoding.UTF8.GetBytes(result));
+			_token.SendData(Encoding.UTF8.GetBytes(message.ToString()));
 		}
 
     	public override void Disconnect()
